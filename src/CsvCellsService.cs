@@ -115,9 +115,8 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex
             }
 
             isDefaultHeaderName = true;
-            // Fallback name is the column letter followed by the zero-based index, e.g. column 2
-            // becomes "C2".
-            return string.Format("{0}{1}", CellsHelper.ColumnIndexToName(columnIndex), columnIndex);
+            // Fallback name is the header cell's address, e.g. column 2 becomes "C1".
+            return string.Format("{0}{1}", CellsHelper.ColumnIndexToName(columnIndex), headerRow.Index + 1);
         }
         #endregion Column Information
 

@@ -324,9 +324,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex
             var baseGroupLevel = firstRow.GroupLevel;
             var headerFound = false;
 
-            // Scans from sheet row 0, not from the first row, and returns the first row whose
-            // level equals the first row's level plus the depth.
-            for (int rowIndex = 0; rowIndex <= worksheet.Cells.MaxDataRow; rowIndex++)
+            // Scans from the first row and returns the first row whose level equals the first
+            // row's level plus the depth.
+            for (int rowIndex = firstRow.Index; rowIndex <= worksheet.Cells.MaxDataRow; rowIndex++)
             {
                 var searchRow = worksheet.Cells.Rows[rowIndex];
 

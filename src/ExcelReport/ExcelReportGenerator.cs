@@ -10,7 +10,6 @@ using System.IO;
 using System.Windows.Forms;
 using Aspose.Cells;
 using Aspose.Cells.Drawing;
-using Aspose.Cells.Rendering;
 
 namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelReport
 {

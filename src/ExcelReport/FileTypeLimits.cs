@@ -36,9 +36,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                 return UndefinedFileTypeLimits();
             }
 
-            // Comparison ignores case, so "xlsx" and "XLSX" match alike; the extension must come
-            // without the leading dot, since ".xlsx" falls to the default and gets no limits.
-            switch (extension.ToUpperInvariant())
+            // Comparison ignores case, so "xlsx" and "XLSX" match alike; a leading dot is ignored,
+            // so ".xlsx" matches as well.
+            switch (extension.TrimStart('.').ToUpperInvariant())
             {
                 case "XLS":
                     return Excel2003FileTypeLimits();
