@@ -1,4 +1,5 @@
 // Stand-in for the spreadsheet package (not to be had here): only the members this library calls.
+using System;
 using NPOI.SS.UserModel;
 
 namespace Aspose.Cells
@@ -17,11 +18,11 @@ namespace Aspose.Cells
             _index = index;
         }
 
-        /// <summary>Gets or sets the width in characters.</summary>
+        /// <summary>Gets or sets the width in characters, at most the 255 a worksheet column holds.</summary>
         public double Width
         {
             get { return _sheet.GetColumnWidth(_index) / 256.0; }
-            set { _sheet.SetColumnWidth(_index, value * 256); }
+            set { _sheet.SetColumnWidth(_index, Math.Min(value, 255) * 256); }
         }
     }
 }
