@@ -180,12 +180,12 @@ namespace Aspose.Cells
                 worksheet.Outline.SummaryRowBelow = source.Outline.SummaryRowBelow;
                 foreach (Row row in source.Cells.Rows)
                 {
+                    IRow sourceRow = source.Sheet.GetRow(row.Index);
+                    IRow targetRow = worksheet.Sheet.CreateRow(row.Index);
                     for (int level = 0; level < row.GroupLevel; level++)
                         worksheet.Cells.GroupRows(row.Index, row.Index, false);
-                    IRow sourceRow = source.Sheet.GetRow(row.Index);
-                    IRow targetRow = worksheet.Sheet.GetRow(row.Index) ?? worksheet.Sheet.CreateRow(row.Index);
                     targetRow.ZeroHeight = sourceRow.ZeroHeight;
-                    if (sourceRow.HasCustomHeight())
+                    if (sourceRow.Height != source.Sheet.DefaultRowHeight)
                         targetRow.Height = sourceRow.Height;
                     foreach (Cell cell in row)
                     {
