@@ -141,7 +141,7 @@ namespace Aspose.Cells
         /// </summary>
         public void ApplyColumnStyle(int column, Style style, StyleFlag flag)
         {
-            foreach (Cell cell in this.Where(cell => cell.Column == column))
+            foreach (Cell cell in Rows.Select(row => row.GetCellOrNull(column)).Where(cell => cell != null))
                 cell.SetStyle(style, flag);
         }
 
