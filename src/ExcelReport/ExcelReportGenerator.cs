@@ -305,9 +305,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
         private void ColorAllCellsInRow(int rowIndex, Style cellStyle, List<ReportColumnInfo> columnInfos)
         {
             string row = CellsHelper.RowIndexToName(rowIndex);
-            // The range runs from column A to the Index of the last column in dictionary order.
-            // This relies on AssignColumnInfoIndexes having run.
-            string lastColumn = CellsHelper.ColumnIndexToName(columnInfos.Last().Index);
+            // The range runs from column A to the highest Index, the last visible column; hidden
+            // columns have Index -1. This relies on AssignColumnInfoIndexes having run.
+            string lastColumn = CellsHelper.ColumnIndexToName(columnInfos.Max(ci => ci.Index));
             var range = _workSheet.Cells.CreateRange("A" + row + ":" + lastColumn + row);
             StyleFlag flag = new StyleFlag { CellShading = true };
             range.ApplyStyle(cellStyle, flag);

@@ -102,7 +102,8 @@ namespace Program.Tests
             var parent = new HierarchicalReportRowData { Data = Data(("Name", "parent")) };
             parent.ChildRows.Add(child);
             var rows = new List<HierarchicalReportRowData> { parent, new HierarchicalReportRowData { Data = Data(("Name", "next")) } };
-            var columns = Columns(("Name", ReportCellDataType.String), ("Other", ReportCellDataType.String));
+            var columns = Columns(("Name", ReportCellDataType.String), ("Other", ReportCellDataType.String), ("Internal", ReportCellDataType.String));
+            columns["Internal"].IsHidden = true;
             var stream = new MemoryStream();
             var csv = new MemoryStream();
 
@@ -115,6 +116,7 @@ namespace Program.Tests
             Assert.Equal(new[] { 0, 0, 1, 2, 0 }, written.Select(row => row.OutlineLevel));
             Assert.Equal(new[] { false, false, true, true, false }, written.Select(row => row.ZeroHeight));
             Assert.Equal("FFFFFF00", ((XSSFCellStyle)written[2].GetCell(1).CellStyle).FillForegroundXSSFColor.ARGBHex);
+            Assert.Null(written[2].GetCell(2));
             Assert.Equal(FillPattern.NoFill, written[3].GetCell(0).CellStyle.FillPattern);
             Assert.Equal("\uFEFFName,Other\r\nparent,\r\nchild,\r\ngrandchild,\r\nnext,\r\n", Encoding.UTF8.GetString(csv.ToArray()));
         }
