@@ -22,8 +22,8 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex
         public void ConvertToCsv(Stream excelFileStream, Stream csvFileStream)
         {
             var workbook = new Workbook(excelFileStream);
-            // An empty separator is passed through to the save options unchanged.
-            ConvertToCsv(workbook, csvFileStream, string.Empty);
+            // The library's default CSV separator is used, the one CsvCellsService reads by default.
+            ConvertToCsv(workbook, csvFileStream, CsvCellsService.DEFAULT_SEPERATOR.ToString());
         }
         public void ConvertToCsv(Workbook workbook, Stream csvFileStream, string separator)
         {

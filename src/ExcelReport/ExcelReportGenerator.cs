@@ -16,7 +16,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
     /// <summary>
     /// Writes query results into one worksheet, either as flat master rows with grouped detail
     /// blocks or as nested rows. Each public entry point rebuilds the workbook and worksheet
-    /// fields, but the style caches and _groups are kept for the life of the instance.
+    /// fields and clears _groups, but the style caches are kept for the life of the instance.
     /// </summary>
     public class ExcelReportGenerator
     {
@@ -73,6 +73,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
         private void SetReportGeneratorProperties(Stream existingWorkbookStream, Dictionary<String, ReportColumnInfo> masterColumns, Dictionary<String, ReportColumnInfo> detailColumns, string defaultFontFamily, double defaultFontSize, string outputExtension, string worksheetName)
         {
             _targetFileTypeLimits = FileTypeLimits.FileTypeInfoFromExtension(outputExtension);
+            _groups.Clear();
 
             _workBook = existingWorkbookStream != null ? new Workbook(existingWorkbookStream) : new Workbook();
             // A named sheet is reused if it exists and added if it does not. With no name, the
@@ -720,9 +721,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                         if (cellValue != null)
                         {
                             Style formatStyle = cell.GetStyle();
-                            // Number format 20 is applied to the whole column after the value has
-                            // been written.
-                            formatStyle.Number = 20;
+                            // The elapsed-hours format is applied to the whole column after the
+                            // value has been written, so whole days count into the hours.
+                            formatStyle.Custom = "[h]:mm";
 
                             Style alignmentStyle = cell.GetStyle();
                             alignmentStyle.HorizontalAlignment = TextAlignmentType.Right;
@@ -814,11 +815,13 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
         private String FormatFormula(long cellValue)
         {
-            // A value of 90 gives "=Time(0,90,0)", which is 1:30. A value of -90 gives
-            // "=-Time(0,90,0)". A value of zero takes the second branch and gives "=-Time(0,0,0)".
+            // TIME wraps at 24 hours, so whole days are added outside it. A value of 90 gives
+            // "=Time(0,90,0)+0", which is 1:30, and 1500 gives "=Time(0,60,0)+1", which is 25:00.
+            // A value of -90 gives "=-Time(0,90,0)-0". A value of zero takes the second branch and
+            // gives "=-Time(0,0,0)-0".
             if (cellValue > 0)
-                return String.Format("=Time(0,{0},0)", cellValue);
-            return String.Format("=-Time(0,{0},0)", Math.Abs(cellValue));
+                return String.Format("=Time(0,{0},0)+{1}", cellValue % 1440, cellValue / 1440);
+            return String.Format("=-Time(0,{0},0)-{1}", Math.Abs(cellValue) % 1440, Math.Abs(cellValue) / 1440);
         }
 
         private static string FormatTimeSpan(TimeSpan timeSpan)
@@ -979,8 +982,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
             string startNumber = CellsHelper.RowIndexToName(rowIndex);
 
-            //reset color to white in newly uninitialized area
-            string rowName = CellsHelper.RowIndexToName(_workSheet.Cells.MaxRow);
+            //reset color to white in newly uninitialized area; the deletion can leave MaxRow above
+            //rowIndex, and the range must not reach up into the rows kept above it
+            string rowName = CellsHelper.RowIndexToName(Math.Max(rowIndex, _workSheet.Cells.MaxRow));
             string colName = CellsHelper.ColumnIndexToName(_workSheet.Cells.MaxColumn);
 
             // Cell shading, bold and font colour are reset across the cleared area, so earlier

@@ -14,7 +14,7 @@ namespace Aspose.Cells
         public Encoding Encoding { get; set; }
 
         /// <summary>
-        /// Gets or sets the field separator; "," when null or empty.
+        /// Gets or sets the field separator; "," when null.
         /// </summary>
         public string SeparatorString { get; set; }
     }

@@ -122,7 +122,7 @@ namespace Aspose.Cells
             var cells = Worksheets[0].Cells;
             var rows = Enumerable.Range(0, cells.MaxDataRow + 1).Select(row => Enumerable.Range(0, cells.MaxDataColumn + 1)
                 .Select(column => cells.GetCell(row, column)?.StringValue ?? string.Empty));
-            string separator = string.IsNullOrEmpty(saveOptions.SeparatorString) ? "," : saveOptions.SeparatorString;
+            string separator = saveOptions.SeparatorString ?? ",";
             CsvFile.Write(stream, rows, separator, saveOptions.Encoding ?? Encoding.UTF8);
         }
 

@@ -140,12 +140,12 @@ namespace Program.Tests
             style.DataFormat = 4;
             row.CreateCell(0).SetCellValue(1234.5);
             row.GetCell(0).CellStyle = style;
-            row.CreateCell(1).SetCellValue("two\r\nlines, \"quoted\"");
+            row.CreateCell(1).SetCellValue("two\r\nlines; \"quoted\"");
             var csv = new MemoryStream();
 
             new ExcelCellsService().ConvertToCsv(Written(workbook), csv);
 
-            Assert.Equal("\uFEFF\"1,234.50\",\"twolines, \"\"quoted\"\"\"\r\n", Encoding.UTF8.GetString(csv.ToArray()));
+            Assert.Equal("\uFEFF1,234.50;\"twolines; \"\"quoted\"\"\"\r\n", Encoding.UTF8.GetString(csv.ToArray()));
         }
 
         [Fact]

@@ -50,7 +50,10 @@ namespace Program.Tests
             var master = Columns(("No", ReportCellDataType.String), ("Hidden", ReportCellDataType.String), ("Sum", ReportCellDataType.Decimal));
             master["Hidden"].IsHidden = true;
 
-            new ExcelReportGenerator(20, false, Color.Navy, Color.White, Color.Gray).Export(master, Columns(("Article", ReportCellDataType.String)), Invoices(), stream, "Arial", 10);
+            var generator = new ExcelReportGenerator(20, false, Color.Navy, Color.White, Color.Gray);
+            generator.Export(master, Columns(("Article", ReportCellDataType.String)), Invoices(), stream, "Arial", 10);
+            var again = new MemoryStream();
+            generator.Export(master, Columns(("Article", ReportCellDataType.String)), Enumerable.Repeat(Invoices()[1], 4), again, "Arial", 10);
 
             var workbook = (XSSFWorkbook)Read(stream.ToArray());
             var sheet = workbook.GetSheetAt(0);
@@ -67,6 +70,7 @@ namespace Program.Tests
             Assert.False(sheet.RowSumsBelow);
             Assert.Equal(("Arial", 10.0), (workbook.GetFontAt(0).FontName, workbook.GetFontAt(0).FontHeightInPoints));
             Assert.InRange(sheet.GetColumnWidth(0) / 256.0, 2, 20);
+            Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Enumerable.Range(0, 5).Select(row => Read(again.ToArray()).GetSheetAt(0).GetRow(row).OutlineLevel));
         }
 
         [Fact]
@@ -144,13 +148,15 @@ namespace Program.Tests
             var sheet = Export(Columns(("Span", ReportCellDataType.Timespan)),
                 new ReportRowData { Data = Data(("Span", new TimeSpan(1, 2, 5, 0))) },
                 new ReportRowData { Data = Data(("Span", 90L)) },
-                new ReportRowData { Data = Data(("Span", -30L)) });
+                new ReportRowData { Data = Data(("Span", -30L)) },
+                new ReportRowData { Data = Data(("Span", 1500L)) });
 
             Assert.Equal("26:05", sheet.GetRow(1).GetCell(0).StringCellValue);
-            Assert.Equal("Time(0,90,0)", sheet.GetRow(2).GetCell(0).CellFormula);
+            Assert.Equal("Time(0,90,0)+0", sheet.GetRow(2).GetCell(0).CellFormula);
             Assert.Equal(90 / 1440.0, sheet.GetRow(2).GetCell(0).NumericCellValue, 6);
             Assert.Equal(-30 / 1440.0, sheet.GetRow(3).GetCell(0).NumericCellValue, 6);
-            Assert.Equal(20, sheet.GetRow(3).GetCell(0).CellStyle.DataFormat);
+            Assert.Equal(1500 / 1440.0, sheet.GetRow(4).GetCell(0).NumericCellValue, 6);
+            Assert.Equal("25:00", new DataFormatter { UseCachedValuesForFormulaCells = true }.FormatCellValue(sheet.GetRow(4).GetCell(0)));
             Assert.True(sheet.Workbook.IsDate1904());
         }
 
