@@ -83,8 +83,8 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex
                     return 0;
 
                 // MaxDataRow is zero-based, so with row 0 as header this equals the number of data
-                // rows; an empty sheet gives -1, not 0.
-                return workbook.Worksheets[0].Cells.MaxDataRow;
+                // rows; an empty sheet gives -1, counted as 0.
+                return System.Math.Max(workbook.Worksheets[0].Cells.MaxDataRow, 0);
             }
         }
 

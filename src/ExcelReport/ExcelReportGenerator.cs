@@ -355,11 +355,12 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                 throw new Exception(string.Format("It is not possible to display more than {0} columns (master) in the table. Current columns: {1}", _targetFileTypeLimits.MaxColumnCount, _masterColumns.Count));
 
             AssignColumnInfoIndexes(_masterColumns, 0);
-            if (_masterColumns.Values.Any(ci => ci.Datatype == ReportCellDataType.Timespan))
+            if (_masterColumns.Values.Concat(_detailColumns?.Values ?? Enumerable.Empty<ReportColumnInfo>()).Any(ci => ci.Datatype == ReportCellDataType.Timespan))
             {
                 // Negative durations come from the "=-Time(...)" formulas written for Timespan
-                // columns. The Excel 1900 date system cannot show negative times, so a Timespan
-                // column switches the whole workbook to the 1904 date system.
+                // columns. The Excel 1900 date system cannot show negative times, so a master or
+                // detail Timespan column switches the whole workbook to the 1904 date system
+                // before any row is written.
                 _workBook.Settings.Date1904 = true;
             }
 
@@ -547,7 +548,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                             try
                             {
                                 ImageConverter converter = new ImageConverter();
-                                Image image = (Image)converter.ConvertFrom(cellValue);
+                                using Image image = (Image)converter.ConvertFrom(cellValue);
 
                                 if (image != null)
                                 {
@@ -780,8 +781,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
                             cell.PutValue((DateTime)cellValue);
 
-                            // The custom weekday and date format is set last.
-                            cell.SetStyle(formatStyle);
+                            // The custom weekday and date format is set last, as the number format
+                            // alone, so alignment and row weight stay.
+                            cell.SetStyle(formatStyle, new StyleFlag { NumberFormat = true });
                         }
                         break;
                     }
@@ -857,7 +859,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
         private void HandleRtfText(Cell cell, string str)
         {
-            RichTextBox rtb = new RichTextBox();
+            using RichTextBox rtb = new RichTextBox();
             rtb.Rtf = str;
 
             // The same 32767-character cell limit applies to the plain text taken from the RTF
@@ -920,10 +922,10 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                         // did not change.
                         if (!isDefaultFormat || i >= rtb.TextLength - 1)
                         {
-                            // A run closed by a format change ends before character i. The final
-                            // run includes i. For example, a change at i=3 with a run start of 0
-                            // formats characters 0 to 2.
-                            FontSetting c1 = rtb.TextLength - 1 > i ? cell.Characters(currentSectionStartIndex, i - currentSectionStartIndex) : cell.Characters(currentSectionStartIndex, (i - currentSectionStartIndex) + 1);
+                            // A run closed by a format change ends before character i. Otherwise
+                            // the final run includes i. For example, a change at i=3 with a run
+                            // start of 0 formats characters 0 to 2.
+                            FontSetting c1 = rtb.TextLength - 1 > i || !isDefaultFormat ? cell.Characters(currentSectionStartIndex, i - currentSectionStartIndex) : cell.Characters(currentSectionStartIndex, (i - currentSectionStartIndex) + 1);
                             c1.Font.Color = defaultColor;
                             c1.Font.IsBold = defaultBold;
                             c1.Font.IsItalic = defaultItalic;
@@ -948,6 +950,10 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                             // The new run begins at the character whose formatting differed from
                             // the previous run.
                             currentSectionStartIndex = i;
+                            // A change at the last character leaves it as a run of its own, which
+                            // the next pass over the same character writes with its new formatting.
+                            if (!isDefaultFormat && i == rtb.TextLength - 1)
+                                i--;
                         }
                     }
                 }
@@ -956,7 +962,6 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                     _logger.Error(e.Message);
                 }
             }
-            rtb.Dispose();
         }
 
         private void DeleteDataFromRowAndAllRowsBelow(int rowIndex)
