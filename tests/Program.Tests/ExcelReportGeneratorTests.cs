@@ -70,7 +70,8 @@ namespace Program.Tests
             Assert.False(sheet.RowSumsBelow);
             Assert.Equal(("Arial", 10.0), (workbook.GetFontAt(0).FontName, workbook.GetFontAt(0).FontHeightInPoints));
             Assert.InRange(sheet.GetColumnWidth(0) / 256.0, 2, 20);
-            Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Enumerable.Range(0, 5).Select(row => Read(again.ToArray()).GetSheetAt(0).GetRow(row).OutlineLevel));
+            var againSheet = Read(again.ToArray()).GetSheetAt(0);
+            Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Enumerable.Range(0, 5).Select(row => againSheet.GetRow(row).OutlineLevel));
         }
 
         [Fact]
