@@ -125,7 +125,7 @@ namespace Program.Tests
             Assert.Equal(FillPattern.NoFill, written[3].GetCell(0).CellStyle.FillPattern);
             Assert.Equal("\uFEFFName,Other\r\nparent,\r\nchild,\r\ngrandchild,\r\nnext,\r\n", Encoding.UTF8.GetString(csv.ToArray()));
         }
-    
+
         [Fact]
         public void NumbersAndDatesGetTheirFormats()
         {
