@@ -382,7 +382,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex
                 // Bijective base-26: ordinal 28 gives "AB" (28 → B, then 1 → A).
                 int al = ((columnOrdinal - 1) % 26);
                 alpha = string.Format("{0}{1}", Convert.ToChar(65 + al), alpha);
-                columnOrdinal = (int)((columnOrdinal - al) / 26);
+                columnOrdinal = (columnOrdinal - al) / 26;
             }
             return alpha;
         }

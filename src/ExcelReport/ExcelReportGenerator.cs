@@ -106,7 +106,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
             // Existing rows from startRowIndex downwards are cleared before the new data is
             // written there.
-            DeleteDataFromRowAndAllRowsBelow((int) startRowIndex);
+            DeleteDataFromRowAndAllRowsBelow(startRowIndex);
             CreateExcelContentForQueryInstance(rows, startRowIndex, createColumnHeadings, true);
 
             _workBook.Save(targetFilePath);
@@ -222,7 +222,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
             SetReportGeneratorProperties(sourceStream, masterColumns, null, defaultFontFamily, defaultFontSize, outputExtension, worksheetName);
 
-            DeleteDataFromRowAndAllRowsBelow((int) startRowIndex);
+            DeleteDataFromRowAndAllRowsBelow(startRowIndex);
             CreateExcelContentForHierarchicalQuery(rows, startRowIndex, createColumnHeadings, true);
 
             _workBook.Save(targetFilePath);
@@ -536,7 +536,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                             {
                                 SetDefaultCellStyle(cell, columnInfo.CellStyleFormat);
                             }
-                            cell.PutValue((DateTime)cellValue);
+                            cell.PutValue(dt);
                         }
                         break;
                     }
@@ -647,9 +647,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                                 // 32767 characters is the maximum text length of a spreadsheet
                                 // cell. Longer values are cut to that length, and a warning is
                                 // logged.
-                                if (stringValue.Length > 32767)
+                                if (stringValue.Length > FileTypeLimits.ExcelCellMaxCharCount)
                                 {
-                                    stringValue = stringValue.Remove(32767);
+                                    stringValue = stringValue.Remove(FileTypeLimits.ExcelCellMaxCharCount);
                                     _logger.WarnFormat("Value in cell (Col:{0} Row:{1}) was truncated.", cell.Column, cell.Row);
                                 }
                                 cell.PutValue(EscapeFormula(stringValue));
@@ -864,9 +864,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
             // The same 32767-character cell limit applies to the plain text taken from the RTF
             // value.
-            if (rtb.Text.Length > 32767)
+            if (rtb.Text.Length > FileTypeLimits.ExcelCellMaxCharCount)
             {
-                rtb.Text = rtb.Text.Remove(32767);
+                rtb.Text = rtb.Text.Remove(FileTypeLimits.ExcelCellMaxCharCount);
                 _logger.WarnFormat("RTF value in cell (Col:{0} Row:{1}) was truncated.", cell.Column, cell.Row);
             }
 
