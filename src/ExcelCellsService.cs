@@ -380,9 +380,9 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex
             while (columnOrdinal > 0)
             {
                 // Bijective base-26: ordinal 28 gives "AB" (28 → B, then 1 → A).
-                int al = ((columnOrdinal - 1) % 26);
-                alpha = string.Format("{0}{1}", Convert.ToChar(65 + al), alpha);
-                columnOrdinal = (columnOrdinal - al) / 26;
+                int letterIndex = ((columnOrdinal - 1) % 26);
+                alpha = string.Format("{0}{1}", Convert.ToChar(65 + letterIndex), alpha);
+                columnOrdinal = (columnOrdinal - letterIndex) / 26;
             }
             return alpha;
         }

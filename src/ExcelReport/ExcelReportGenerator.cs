@@ -463,8 +463,8 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
         {
             // A value starting with an apostrophe, "=", "-" or "+" counts as formula-like. An
             // empty string returns false because of the length check.
-            int equalsSignIndex = value.IndexOfAny(new[] { '\'', '=', '-', '+' });
-            return (value.Length > 0 && equalsSignIndex == 0);
+            int formulaSignIndex = value.IndexOfAny(new[] { '\'', '=', '-', '+' });
+            return (value.Length > 0 && formulaSignIndex == 0);
         }
 
         private void AutoSizeColumns()
@@ -621,21 +621,21 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
                             if (columnInfo.Datatype == ReportCellDataType.Symbol)
                             {
-                                Style style1 = cell.GetStyle();
-                                style1.HorizontalAlignment = TextAlignmentType.Center;
-                                cell.SetStyle(style1);
+                                Style alignmentStyle = cell.GetStyle();
+                                alignmentStyle.HorizontalAlignment = TextAlignmentType.Center;
+                                cell.SetStyle(alignmentStyle);
                             }
                             else if (columnInfo.Datatype == ReportCellDataType.ActiveState)
                             {
-                                Style style1 = cell.GetStyle();
-                                style1.HorizontalAlignment = TextAlignmentType.Right;
-                                cell.SetStyle(style1);
+                                Style alignmentStyle = cell.GetStyle();
+                                alignmentStyle.HorizontalAlignment = TextAlignmentType.Right;
+                                cell.SetStyle(alignmentStyle);
                             }
                             else
                             {
-                                Style style1 = cell.GetStyle();
-                                style1.IsTextWrapped = true;
-                                cell.SetStyle(style1);
+                                Style wrapStyle = cell.GetStyle();
+                                wrapStyle.IsTextWrapped = true;
+                                cell.SetStyle(wrapStyle);
                             }
 
                             if (stringValue.StartsWith(@"{\rtf"))
@@ -925,18 +925,18 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
                             // A run closed by a format change ends before character i. Otherwise
                             // the final run includes i. For example, a change at i=3 with a run
                             // start of 0 formats characters 0 to 2.
-                            FontSetting c1 = rtb.TextLength - 1 > i || !isDefaultFormat ? cell.Characters(currentSectionStartIndex, i - currentSectionStartIndex) : cell.Characters(currentSectionStartIndex, (i - currentSectionStartIndex) + 1);
-                            c1.Font.Color = defaultColor;
-                            c1.Font.IsBold = defaultBold;
-                            c1.Font.IsItalic = defaultItalic;
-                            c1.Font.Underline = defaultUnderline ? FontUnderlineType.Single : FontUnderlineType.None;
-                            c1.Font.IsStrikeout = defaultStrikeout;
-                            c1.Font.Size = (int) defaultSize;
-                            c1.Font.Name = defaultFontName;
+                            FontSetting section = rtb.TextLength - 1 > i || !isDefaultFormat ? cell.Characters(currentSectionStartIndex, i - currentSectionStartIndex) : cell.Characters(currentSectionStartIndex, (i - currentSectionStartIndex) + 1);
+                            section.Font.Color = defaultColor;
+                            section.Font.IsBold = defaultBold;
+                            section.Font.IsItalic = defaultItalic;
+                            section.Font.Underline = defaultUnderline ? FontUnderlineType.Single : FontUnderlineType.None;
+                            section.Font.IsStrikeout = defaultStrikeout;
+                            section.Font.Size = (int) defaultSize;
+                            section.Font.Name = defaultFontName;
                             // A negative character offset in the RTF becomes subscript, and a
                             // positive one becomes superscript.
-                            c1.Font.IsSubscript = defaultCharOffset < 0;
-                            c1.Font.IsSuperscript = defaultCharOffset > 0;
+                            section.Font.IsSubscript = defaultCharOffset < 0;
+                            section.Font.IsSuperscript = defaultCharOffset > 0;
 
                             //Setting the new values as default
                             defaultColor = rtb.SelectionColor;
@@ -994,23 +994,23 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
             // Cell shading, bold and font colour are reset across the cleared area, so earlier
             // heading or row colours do not show under the new data.
-            Range range1 = _workSheet.Cells.CreateRange("A" + startNumber + ":" + colName + rowName); // Range for Style
+            Range range = _workSheet.Cells.CreateRange("A" + startNumber + ":" + colName + rowName); // Range for Style
 
-            Style style1 = _workBook.CreateStyle(); // Creates Style
+            Style style = _workBook.CreateStyle(); // Creates Style
 
-            style1.BackgroundColor = Color.White; // Sets background color
-            style1.Pattern = BackgroundType.None;// Sets pattern
-            style1.Font.Color = Color.Black;
+            style.BackgroundColor = Color.White; // Sets background color
+            style.Pattern = BackgroundType.None;// Sets pattern
+            style.Font.Color = Color.Black;
 
             //set text to not bold
-            style1.Font.IsBold = false;
+            style.Font.IsBold = false;
 
-            StyleFlag falg1 = new StyleFlag();
-            falg1.CellShading = true;
-            falg1.FontBold = true;
-            falg1.FontColor = true;
+            StyleFlag flag = new StyleFlag();
+            flag.CellShading = true;
+            flag.FontBold = true;
+            flag.FontColor = true;
 
-            range1.ApplyStyle(style1, falg1);
+            range.ApplyStyle(style, flag);
         }
 
         /// <summary>
