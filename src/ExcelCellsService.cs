@@ -214,7 +214,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex
             if (worksheet == null)
                 return Enumerable.Empty<RowInfo>(); 
 
-            return GetHierachicalRowInfosByGroupLevel(worksheet);
+            return GetHierarchicalRowInfosByGroupLevel(worksheet);
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex
         /// </summary>
         /// <param name="worksheet">Current Excel Worksheet</param>
         /// <returns>A list of row-informations</returns>
-        private IEnumerable<RowInfo> GetHierachicalRowInfosByGroupLevel(Worksheet worksheet)
+        private IEnumerable<RowInfo> GetHierarchicalRowInfosByGroupLevel(Worksheet worksheet)
         {
             var rowInfos = new List<RowInfo>();
 

@@ -509,7 +509,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
 
             // The row weight is applied before the type-specific styles, so those later styles are
             // added on top of it.
-            setCellWeight(cell, weight);
+            SetCellWeight(cell, weight);
 
             switch (columnInfo.Datatype)
             {
@@ -839,7 +839,7 @@ namespace Ixtevo.Objectif.Components.DocumentComposerComponent.BrameBex.ExcelRep
             return $"{(int)timeSpan.TotalHours:00}:{timeSpan.Minutes:00}";
         }
 
-        private void setCellWeight(Cell cell, ReportRowWeight weight)
+        private void SetCellWeight(Cell cell, ReportRowWeight weight)
         {
             Style newStyle = cell.GetStyle();
             switch (weight)
